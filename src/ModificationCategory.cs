@@ -1,0 +1,5 @@
+public enum ModificationCategory
+{
+    ACTION,
+    UPDATE
+}

@@ -1,0 +1,7 @@
+using UnityEngine.Audio;
+
+public struct ReflectionSnapshot
+{
+    public AudioMixerSnapshot mixerSnapshot;
+    public float fadeTime;
+}

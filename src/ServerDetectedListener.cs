@@ -1,0 +1,5 @@
+public interface ServerDetectedListener
+{
+    void onServerDetected(ServerGame serverGame);
+    void onServerPing(string ipServer);
+}

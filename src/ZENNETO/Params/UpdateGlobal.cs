@@ -1,0 +1,7 @@
+namespace ZENNETO.Params
+{
+    public enum UpdateGlobal
+    {
+        CHANGE_INTERPOLATION_TIME
+    }
+}
