@@ -51,7 +51,6 @@ public class CryptoUtils
             rnd.GetBytes(bsalt);
 
             Rfc2898DeriveBytes rfc = new Rfc2898DeriveBytes(PASSWORD, bsalt);
-            rfc.GetBytes(16);
             encryptor.Key = rfc.GetBytes(32);
             encryptor.IV = rfc.GetBytes(16);
             using (MemoryStream ms = new MemoryStream())

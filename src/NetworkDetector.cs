@@ -25,7 +25,9 @@ public class NetworkDetector
 
     private void scanEthInterfaces()
     {
-       
+        NetworkCard networkCard = NetworkUtils.GetCurrentNetworkCard();
+        if (networkCard != null)
+            connectedNetworkCards.Add(networkCard);
     }
 
     /**

@@ -115,7 +115,7 @@ public class ParamsUpdater {
         if(type == ZENNETO.Params.UpdateParam.LOCAL_POSITION) InterpolatorManager.addObject(InterpolatorManager.TYPE.LOCAL_POSITION, go, ByteUtils.byteToVector3(bytes, ref pos));
         else if(type == ZENNETO.Params.UpdateParam.LOCAL_ROTATION) InterpolatorManager.addObject(InterpolatorManager.TYPE.LOCAL_ROTATION, go, ByteUtils.byteToQuaternion(bytes, ref pos));
         else if(type == ZENNETO.Params.UpdateParam.LOCAL_SCALE) InterpolatorManager.addObject(InterpolatorManager.TYPE.LOCAL_SCALE, go, ByteUtils.byteToVector3(bytes, ref pos));
-        else if(type == ZENNETO.Params.UpdateParam.ACTIVE_SELF) go.SetActive(ByteUtils.byteToBoolean(bytes, ref pos));
+        else if(type == ZENNETO.Params.UpdateParam.ACTIVE_GO) go.SetActive(ByteUtils.byteToBoolean(bytes, ref pos));
         else if(type == ZENNETO.Params.UpdateParam.MESH_RENDERER_ID || type == ZENNETO.Params.UpdateParam.SPRITE_RENDERER_ID) {
         } else if(type == ZENNETO.Params.UpdateParam.ID_PARENT_GO) {
             int idParentGo = ByteUtils.byteToInteger(bytes, ref pos);

@@ -14,7 +14,7 @@ namespace ZENNETO.Params
             if (UpdateParam.LOCAL_POSITION == typeUpdate) return (int)Conf.SIZE_VECTOR3;
             if (UpdateParam.LOCAL_ROTATION == typeUpdate) return (int)Conf.SIZE_QUATERNION;
             if (UpdateParam.LOCAL_SCALE == typeUpdate) return (int)Conf.SIZE_VECTOR3;
-            if (UpdateParam.ACTIVE == typeUpdate) return (int)Conf.SIZE_BOOLEAN;
+            if (UpdateParam.ACTIVE_GO == typeUpdate) return (int)Conf.SIZE_BOOLEAN;
             if (UpdateParam.ID_PARENT_GO == typeUpdate) return (int)Conf.SIZE_INT + (int)Conf.SIZE_VECTOR3 + (int)Conf.SIZE_QUATERNION + (int)Conf.SIZE_VECTOR3;
             if (UpdateParam.CAMERA_BACKGROUND_COLOR == typeUpdate) return (int)Conf.SIZE_QUATERNION;
             if (UpdateParam.CAMERA_ENABLED == typeUpdate) return (int)Conf.SIZE_BOOLEAN;
@@ -26,7 +26,7 @@ namespace ZENNETO.Params
             if (UpdateParam.DISTANCE_EYE == typeUpdate) return (int)Conf.SIZE_FLOAT;
             if (UpdateParam.LIGHT_ENABLED == typeUpdate) return (int)Conf.SIZE_BOOLEAN;
             if (UpdateParam.LIGHT_TYPE == typeUpdate) return (int)Conf.SIZE_INT;
-            if (UpdateParam.LIGHT_COLOR == typeUpdate) return (int)Conf.SIZE_INT;
+            if (UpdateParam.LIGHT_COLOR == typeUpdate) return (int)Conf.SIZE_QUATERNION;
             if (UpdateParam.LIGHT_INTENSITY == typeUpdate) return (int)Conf.SIZE_FLOAT;
             if (UpdateParam.LIGHT_TYPE_SHADOW == typeUpdate) return (int)Conf.SIZE_FLOAT;
             if (UpdateParam.LIGHT_RANGE == typeUpdate) return (int)Conf.SIZE_FLOAT;
@@ -40,13 +40,13 @@ namespace ZENNETO.Params
             if (UpdateParam.TM_OFFSETZ == typeUpdate) return (int)Conf.SIZE_FLOAT;
             if (UpdateParam.TM_RICHTEXT == typeUpdate) return (int)Conf.SIZE_BOOLEAN;
             if (UpdateParam.TM_LINESPACING == typeUpdate) return (int)Conf.SIZE_FLOAT;
-            if (UpdateParam.TM_TABSIZE == typeUpdate) return (int)Conf.SIZE_BOOLEAN;
+            if (UpdateParam.TM_TABSIZE == typeUpdate) return (int)Conf.SIZE_FLOAT;
             
             if (UpdateParam.UITEXT_ALIGNMENT == typeUpdate) return (int)Conf.SIZE_INT;
             if (UpdateParam.UITEXT_COLOR == typeUpdate) return (int)Conf.SIZE_QUATERNION;
             if (UpdateParam.UITEXT_FONTSIZE == typeUpdate) return (int)Conf.SIZE_INT;
             if (UpdateParam.UITEXT_FONTSTYLE == typeUpdate) return (int)Conf.SIZE_INT;
-            if (UpdateParam.UITEXT_LINESPACING == typeUpdate) return (int)Conf.SIZE_BOOLEAN;
+            if (UpdateParam.UITEXT_LINESPACING == typeUpdate) return (int)Conf.SIZE_FLOAT;
             if (UpdateParam.UITEXT_RICHTEXT == typeUpdate) return (int)Conf.SIZE_BOOLEAN;
             if (UpdateParam.UITEXT_ALIGNBYGEOMETRY == typeUpdate) return (int)Conf.SIZE_BOOLEAN;
             if (UpdateParam.UITEXT_HORIZONTAL_OVERFLOW == typeUpdate) return (int)Conf.SIZE_INT;
@@ -104,7 +104,7 @@ namespace ZENNETO.Params
 
         public static int getOrderSize(Order typeOrder)
         {
-            if (typeOrder == Order.CALL_ACTION) return 0;
+            if (typeOrder == Order.RECALIBRATE_GYRO) return 0;
             if (typeOrder == Order.RESTART_APP) return 0;
             if (typeOrder == Order.KICK_ALL_CLIENTS) return 0;
 
@@ -118,7 +118,7 @@ namespace ZENNETO.Params
         /// </summary>
         public static int getGlobalSize(UpdateGlobal globalParam)
         {
-            if (globalParam == UpdateGlobal.ID_ADD_GAME_OBJECT) return Conf.SIZE_INT;
+            if (globalParam == UpdateGlobal.CHANGE_INTERPOLATION_TIME) return Conf.SIZE_INT;
             throw new Exception("Taille inconnue pour le changement global = " + globalParam);
         }
 
