@@ -155,7 +155,7 @@ namespace UnityEngine
         {
             Time.deltaTime = deltaTime;
             Time.time += deltaTime;
-            List<MonoBehaviour> behaviours = live().ToList();
+            MonoBehaviour[] behaviours = findAll<MonoBehaviour>();
             foreach (MonoBehaviour behaviour in behaviours.Where(alive))
             {
                 if (!behaviour.started)
@@ -186,11 +186,6 @@ namespace UnityEngine
         {
             toDestroy.AddRange(gameObjects);
             processDestroys();
-        }
-
-        internal static IEnumerable<MonoBehaviour> live()
-        {
-            return gameObjects.ToArray().SelectMany(go => go.components.OfType<MonoBehaviour>().ToArray());
         }
 
         internal static T[] findAll<T>()
