@@ -13,7 +13,7 @@ public class AssemblyUtils
             loadAssembly();
         }
 
-      return assembly.GetType(name);
+      return assembly?.GetType(name);
     }
 
     public static void loadAssembly() {

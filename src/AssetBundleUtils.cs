@@ -14,13 +14,14 @@ public static class AssetBundleUtils
         TextAsset myTextAsset = Resources.Load<TextAsset>(olsJsonFolder + "/zenneto_internal");
         if (null == myTextAsset) {
             Debug.LogWarning("Assetbundle from resources " + olsJsonFolder + "/zenneto_internal" + " not found");
+            return null;
         }
         return AssetBundle.LoadFromMemory(myTextAsset.bytes);
     }
 
     internal static T loadInternalAsset<T>(string nameAsset) where T : UnityEngine.Object
     {
-        if (internalBundle.Contains(nameAsset))
+        if (internalBundle != null && internalBundle.Contains(nameAsset))
         {
             return loadAssetFromAssetBundle<T>(internalBundle, nameAsset);
         }
@@ -57,7 +58,7 @@ public static class AssetBundleUtils
 
     internal static T loadAsset<T>(string nameAsset) where T : UnityEngine.Object
     {
-        if (internalBundle.Contains(nameAsset))
+        if (internalBundle != null && internalBundle.Contains(nameAsset))
         {
             return loadAssetFromAssetBundle<T>(internalBundle, nameAsset);
         }
@@ -151,6 +152,7 @@ public static class AssetBundleUtils
         if(null == assetBundle)
         {
             Debug.LogWarning("Asset bundle at " + filePath + " is null");
+            return;
         }
         assetBundles[filePath] = assetBundle;
     }

@@ -50,7 +50,7 @@ public class CryptoUtils
             RandomNumberGenerator rnd = RandomNumberGenerator.Create();
             rnd.GetBytes(bsalt);
 
-            Rfc2898DeriveBytes rfc = new Rfc2898DeriveBytes(PASSWORD, bsalt);
+            Rfc2898DeriveBytes rfc = new Rfc2898DeriveBytes(password, bsalt);
             encryptor.Key = rfc.GetBytes(32);
             encryptor.IV = rfc.GetBytes(16);
             using (MemoryStream ms = new MemoryStream())
@@ -75,7 +75,7 @@ public class CryptoUtils
 
         string encodedString = System.Text.Encoding.UTF8.GetString(encoded);
 
-        string PASSWORDTEST = PASSWORD;
+        string PASSWORDTEST = password;
         // The first 20 characters are the salt written by encryptAES; shorter input makes
         // Substring throw.
         byte[] salt = Convert.FromBase64String(encodedString.Substring(0, 20));

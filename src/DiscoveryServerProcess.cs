@@ -20,10 +20,10 @@ public class DiscoveryServerProcess
     private int timeMinBetweenTwoSameDetection;
     private string messageKey;
     private string messageToReceive;
-    private UdpClient udpClient = new UdpClient();
+    private UdpClient udpClient;
 
     private string ipBroadcast;
-    private bool isRunning;
+    private volatile bool isRunning;
     private System.Action<string, byte[]> onServerDetected;
 
     public System.Action<string, byte[]> OnServerDetected
@@ -61,6 +61,7 @@ public class DiscoveryServerProcess
         {
             throw new System.Exception("DiscoverServerProcess already running");
         }
+        this.isRunning = true;
         Thread myThread = new Thread(LoopDetection);
         myThread.Start();
     }
@@ -78,7 +79,6 @@ public class DiscoveryServerProcess
     private void LoopDetection()
     {
         Dictionary<string, long> serversDetectedLastTime = new Dictionary<string, long>();
-        this.isRunning = true;
 
         Debug.Log("Détection UDP");
         while (this.isRunning)
@@ -87,7 +87,7 @@ public class DiscoveryServerProcess
             {
                 IPEndPoint RemoteIpEndPoint = new IPEndPoint(IPAddress.Any, 0);
                 byte[] data = System.Text.Encoding.ASCII.GetBytes(this.messageKey + this.GetCurrentlyBannedIps(serversDetectedLastTime));
-                UdpClient udpClientResponse = new UdpClient();
+                using UdpClient udpClientResponse = new UdpClient();
                 udpClientResponse.Client.SendTimeout = this.timeout;
                 udpClientResponse.Client.ReceiveTimeout = this.timeout;
                 udpClientResponse.EnableBroadcast = true;

@@ -2,8 +2,8 @@
  * Translates on-screen texts by using each text's current string as a key into a per-language JSON
  * file kept under the app's persistent data folder, and keeps those files in step with the game
  * server. updateLocalisations asks the server for each language's version, compares the answer
- * with the versions.json saved last time, downloads only newer or unknown languages, then saves
- * the server's list. setLocale must run before t can find the current language's file, because
+ * with the versions.json saved last time, downloads only newer or unknown languages, then, once
+ * they are downloaded, saves the server's list. setLocale must run before t can find the current language's file, because
  * filePath stays null until then. exportLocalisationTemplateFile goes the other way, sending every
  * scene text to the server as a key with an empty value.
  */
@@ -138,8 +138,8 @@ public static class Localisation
     }
 
     /// <summary>
-    /// finish runs after the downloads and the version save, or at once when nothing is out of
-    /// date; if the version request fails it never runs.
+    /// finish runs after the downloads and, when they succeeded, the version save, or at once when
+    /// nothing is out of date; if the version request fails it never runs.
     /// </summary>
     public static void updateLocalisations(string gameId, System.Action finish =null)
     {
@@ -149,11 +149,13 @@ public static class Localisation
 
              if(localisationsToDlKeys.Length > 0) {
                  Debug.Log("localisations a telecharger = " + string.Join(",", localisationsToDlKeys));
-                 downloadLocalisations(gameId, string.Join(",", localisationsToDlKeys), delegate ()
+                 downloadLocalisations(gameId, string.Join(",", localisationsToDlKeys), delegate (bool downloaded)
                  {
-                     // Saved once downloadLocalisations reports back, which it does whether its
-                     // request succeeded or not.
-                     storeLocalisationsVersions(localisationVersions);
+                     // Saved only when the download succeeded, so that a failed one is tried again.
+                     if (downloaded)
+                     {
+                         storeLocalisationsVersions(localisationVersions);
+                     }
                      if(finish != null)
                      {
                          finish();
@@ -199,9 +201,9 @@ public static class Localisation
         string url = URL + gameId + "/localisations/version";
         ConnectionTask.postHTTP(url, null, null, delegate (bool success, string response)
               {
-                  JSONObject responseJson = (JSONObject)JSONObject.Parse(response);
                   if (success == true)
                   {
+                      JSONObject responseJson = (JSONObject)JSONObject.Parse(response);
                       // Only the "versions" member is passed on; a failed request only logs and
                       // never calls finish.
                       finish(responseJson["versions"]);
@@ -224,9 +226,9 @@ public static class Localisation
 
         ConnectionTask.postHTTP(url, posts, null, delegate (bool success, string response)
             {
-                JSONObject responseJson = (JSONObject)JSONObject.Parse(response);
                 if (success == true)
                 {
+                    JSONObject responseJson = (JSONObject)JSONObject.Parse(response);
                     Debug.Log("Le fichier template des localisations est en ligne");
                 }
                 else
@@ -243,7 +245,7 @@ public static class Localisation
         );
     }
 
-    private static void downloadLocalisations(string gameId, string localisationsKeys, System.Action finish)
+    private static void downloadLocalisations(string gameId, string localisationsKeys, System.Action<bool> finish)
     {
         string url = URL + gameId + "/localisations";
         
@@ -253,9 +255,9 @@ public static class Localisation
 
         ConnectionTask.postHTTP(url, keys, null, delegate (bool success, string response)
               {
-                  JSONObject responseJson = (JSONObject)JSONObject.Parse(response);
                   if (success == true)
                   {
+                      JSONObject responseJson = (JSONObject)JSONObject.Parse(response);
                       // Each member of "localisations" maps a language code to its key-to-text
                       // object, which is written to that code's .json file, replacing any older
                       // one.
@@ -276,8 +278,9 @@ public static class Localisation
                   {
                       Debug.LogError("Impossible de télécharger les localisations");
                   }
-                  // finish always runs, after any files have been written.
-                  finish();
+                  // finish always runs, after any files have been written, and tells whether the
+                  // request succeeded.
+                  finish(success);
               }
         );
     }

@@ -90,10 +90,10 @@ public class NetworkInterfaceClient : ThreadedMonoBehavior
 
             byte[] scenebytesArray = StreamUtils.ReadBytes(stream, (long currentProgress, long maxProgress) =>
             {
-                progressListener.onProgressUpdate(currentProgress, maxProgress);
+                progressListener?.onProgressUpdate(currentProgress, maxProgress);
             });
 
-            long sizeTextureAssetBundle = scenebytesArray.Length - sizeHeavyAssetBundle;
+            long sizeTextureAssetBundle = (scenebytesArray?.Length ?? 0) - sizeHeavyAssetBundle;
 
             Debug.Log("Taille de l'assetbundle compressée: " + sizeTextureAssetBundle + " octets");
 
@@ -109,14 +109,14 @@ public class NetworkInterfaceClient : ThreadedMonoBehavior
                     {
                         throw new InvalidDataException("Taille de la scène invalide: " + sizeHeavyAssetBundle);
                     }
-                    progressListener.onMessageUpdate(T.t("Decompression des données de jeu") + " ...");
+                    progressListener?.onMessageUpdate(T.t("Decompression des données de jeu") + " ...");
                     byte[] heavyBundleCompressed = new byte[sizeTextureAssetBundle - 1];
                     Array.Copy(scenebytesArray, sizeHeavyAssetBundle + 1, heavyBundleCompressed, 0, heavyBundleCompressed.Length);
                     byte[] decompressedHeavyAssetBundle = CompressionUtils.Decompress((CompressionUtils.Algorithm)scenebytesArray[sizeHeavyAssetBundle], heavyBundleCompressed);
 
                     Debug.Log("AssetBundle decompressé="+decompressedHeavyAssetBundle.Length+"octets");
 
-                    progressListener.onMessageUpdate(T.t("Decompression de la scène") + " ...");
+                    progressListener?.onMessageUpdate(T.t("Decompression de la scène") + " ...");
                     // On le prend à partir de 1 octet lu précédemment
                     byte[] sceneBundleCompressed = new byte[sizeHeavyAssetBundle - 1];
                     Array.Copy(scenebytesArray, 1, sceneBundleCompressed, 0, sceneBundleCompressed.Length);
@@ -132,7 +132,7 @@ public class NetworkInterfaceClient : ThreadedMonoBehavior
                 }
 
                 String infosScene = "";
-                this.progressListener.onMessageUpdate(T.t("Chargement de la scène"));
+                this.progressListener?.onMessageUpdate(T.t("Chargement de la scène"));
                 Semaphore sceneSetupSemaphore = new Semaphore(0, 1);
 
                 postToMainThread(() => zennetoReceiver.onInitalSceneReceived(scenebytesArray, (bool success, String infos) =>
@@ -178,7 +178,7 @@ public class NetworkInterfaceClient : ThreadedMonoBehavior
     private void loopQuarternionCameraToServer()
     {
         IPEndPoint RemoteIpEndPoint = new IPEndPoint(IPAddress.Parse(this.ipServer), Conf.PORT_UDP_CALLBACK_CLIENT);
-        UdpClient udpClient = new UdpClient();
+        using UdpClient udpClient = new UdpClient();
         udpClient.Connect(RemoteIpEndPoint);
         while (this.isUpdateLoopRunning)
         {
@@ -219,6 +219,7 @@ public class NetworkInterfaceClient : ThreadedMonoBehavior
                 byte[] datagram = udpClient.Receive(ref RemoteIpEndPoint);
                 startTime.Stop();
                 long stopTime = startTime.ElapsedMilliseconds;
+                pingSum += stopTime;
                 if(stopTime > maxPingReseau)
                 {
                     maxPingReseau = stopTime;
@@ -366,13 +367,13 @@ public class NetworkInterfaceClient : ThreadedMonoBehavior
             double elapsedFPS = (DateTime.Now - fpsTime).TotalSeconds;
             if (sceneParsed)
                 Debug.Log("Time elapsed = " + elapsed + "s, " + frameCount + "F FPS COURANT = " + (FRAME_TO_COUNT / elapsedFPS) + " f/s FPS RESEAU=" + (nbPacketForFPS / elapsedFPS) + " nb actions=" + actions.Count + "  Max ping réseau="+ maxPingReseau + " Max ping display=" + maxPingDisplay);
-            pingSum = 0;
             fpsTime = DateTime.Now;
             maxPingDisplay = 0;
             maxPingReseau = 0;
             nbPacketForFPS = 0;
 
             GameScreen.debug("FPS = " + (FRAME_TO_COUNT / elapsedFPS) + " f/s, PING = " + (pingSum / FRAME_TO_COUNT) + " ms");
+            pingSum = 0;
         }
         if(maxPingDisplay < UnityEngine.Time.deltaTime)
         {

@@ -102,7 +102,7 @@ public class ParamsUpdater {
         else if(type == ZENNETO.Params.UpdateParam.LIGHT_COLOR) l.color = ByteUtils.byteToColor(bytes, ref pos);
         else if(type == ZENNETO.Params.UpdateParam.LIGHT_INTENSITY) l.intensity = ByteUtils.byteToFloat(bytes, ref pos);
         else if(type == ZENNETO.Params.UpdateParam.LIGHT_RANGE) l.range = ByteUtils.byteToFloat(bytes, ref pos);
-        else if(type == ZENNETO.Params.UpdateParam.LIGHT_TYPE_SHADOW) l.range = ByteUtils.byteToFloat(bytes, ref pos);
+        else if(type == ZENNETO.Params.UpdateParam.LIGHT_TYPE_SHADOW) l.shadows = (LightShadows)(int)ByteUtils.byteToFloat(bytes, ref pos);
     }
 
     public static void updateGameObject(byte[] bytes, int idObject, ZENNETO.Params.UpdateParam type) {

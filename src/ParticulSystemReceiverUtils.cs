@@ -373,7 +373,7 @@ public class ParticulSystemReceiverUtils
             else
             {
                 int id = ByteUtils.byteToInteger(b, ref currentindex);
-                shape.skinnedMeshRenderer.GetComponent<MeshFilter>().mesh=ReceiverUtils.meshes[id];
+                shape.skinnedMeshRenderer.sharedMesh=ReceiverUtils.meshes[id];
             }
 
         }
@@ -440,7 +440,7 @@ public class ParticulSystemReceiverUtils
     {
         bool isplaying = ByteUtils.byteToBoolean(b,ref currentindex);
         float duration = ByteUtils.byteToFloat(b, ref currentindex);
-        ps.Stop();
+        ps.Stop(true, ParticleSystemStopBehavior.StopEmittingAndClear);
         main.duration = duration;
 
         if (isplaying)

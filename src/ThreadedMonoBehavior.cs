@@ -59,12 +59,18 @@ public class ThreadedMonoBehavior : MonoBehaviour
     
     public void postToMainThreadNoDelay(Action a)
     {
-        actions.Enqueue(a);
+        lock (actions)
+        {
+            actions.Enqueue(a);
+        }
     }
     
     public void postToMainThread(Action a)
     {
-        actions.Enqueue(a);
+        lock (actions)
+        {
+            actions.Enqueue(a);
+        }
     }
 
     public virtual void UpdateThreaded()

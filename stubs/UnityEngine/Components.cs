@@ -5,6 +5,7 @@ namespace UnityEngine
 {
     public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
     public enum LightType { Spot, Directional, Point }
+    public enum LightShadows { None, Hard, Soft }
     public enum TextAlignment { Left, Center, Right }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
     public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
@@ -34,6 +35,7 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
         public float intensity { get; set; } = 1;
         public float range { get; set; } = 10;
+        public LightShadows shadows { get; set; }
     }
 
     public class TextMesh : Component
@@ -77,7 +79,10 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
-    public class SkinnedMeshRenderer : Renderer { }
+    public class SkinnedMeshRenderer : Renderer
+    {
+        public Mesh sharedMesh { get; set; }
+    }
 
     // Keeps every value set on it, by property name.
     public class Material : Object

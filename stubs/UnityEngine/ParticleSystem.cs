@@ -23,6 +23,7 @@ namespace UnityEngine
     public enum ParticleSystemRenderMode { Billboard, Stretch, HorizontalBillboard, VerticalBillboard, Mesh }
     public enum ParticleSystemSortMode { None, Distance, OldestInFront, YoungestInFront }
     public enum ParticleSystemRenderSpace { View, World, Local, Facing }
+    public enum ParticleSystemStopBehavior { StopEmittingAndClear, StopEmitting }
 
     public struct Keyframe
     {
@@ -76,6 +77,7 @@ namespace UnityEngine
         public float time { get; set; }
         public void Play() => isPlaying = true;
         public void Stop() => isPlaying = false;
+        public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) => isPlaying = false;
 
         public MainModule main { get; } = new MainModule();
         public EmissionModule emission { get; } = new EmissionModule();

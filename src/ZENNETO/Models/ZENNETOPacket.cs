@@ -212,12 +212,7 @@ namespace ZENNETO.Models
 
         public ZENNETOPacket more(ZENNETOPacket zennetoPacket)
         {
-            ZENNETOPacket cloneMe = new ZENNETOPacket();
-            cloneMe.Number = this.Number;
-            cloneMe.TimeStamp = this.TimeStamp;
-            cloneMe.ObjectModifications = this.ObjectModifications;
-            cloneMe.GlobalModifications = this.GlobalModifications;
-            cloneMe.Orders = this.Orders;
+            ZENNETOPacket cloneMe = this.clone();
 
             //Merge object modifications
             foreach (ObjectModification objectModification in zennetoPacket.ObjectModifications)

@@ -79,8 +79,7 @@ namespace ZENNETO.Utils
 
         public static int receiveInt(Stream stream)
         {
-            byte[] bytes = new byte[4];
-            stream.Read(bytes, 0, bytes.Length);
+            byte[] bytes = readChunks(stream, 4, null);
 
             return BitConverter.ToInt32(bytes, 0);
         }
@@ -94,16 +93,14 @@ namespace ZENNETO.Utils
 
         public static long receiveLong(Stream stream)
         {
-            byte[] bytes = new byte[8];
-            stream.Read(bytes, 0, bytes.Length);
+            byte[] bytes = readChunks(stream, 8, null);
 
             return BitConverter.ToInt64(bytes, 0);
         }
 
         public static byte receiveByte(Stream stream)
         {
-            byte[] bytes = new byte[1];
-            stream.Read(bytes, 0, bytes.Length);
+            byte[] bytes = readChunks(stream, 1, null);
 
             return bytes[0];
         }
@@ -152,6 +149,9 @@ namespace ZENNETO.Utils
                         progress(sumBytesRead, lenToGet);
 
                 } while (bytesRead > 0 && sumBytesRead != lenToGet);
+
+                if (sumBytesRead != lenToGet)
+                    throw new EndOfStreamException("Flux terminé après " + sumBytesRead + " octets sur " + lenToGet);
 
                 return received.ToArray();
             }
