@@ -1,5 +1,6 @@
 using System.IO;
 using System.IO.Compression;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -13,6 +14,11 @@ public class AssetTests
 
         Assert.Equal("Conf", AssemblyUtils.getScript("Conf").Name);
         Assert.Null(AssemblyUtils.getScript("Absent"));
+
+        // Sans le fichier de l'assembly, rien n'est trouvé
+        File.Delete(Application.persistentDataPath + "/" + PathUtils.FILE_ASSEMBLY);
+        AssemblyUtils.assembly = null;
+        Assert.Null(AssemblyUtils.getScript("Conf"));
     }
 
     [Fact]
@@ -32,6 +38,24 @@ public class AssetTests
         Assert.NotNull(AssetBundleUtils.loadExternalAsset<TextAsset>("logo"));
         Assert.Null(AssetBundleUtils.loadInternalAsset<TextAsset>("logo"));
         Assert.Single(AssetBundleUtils.loadAllFromAssetBundleName<TextAsset>("decor"));
+
+        // Un bundle absent n'est pas gardé ; une plateforme sans bundle interne n'en a aucun, et les
+        // bundles externes servent encore
+        AssetBundleUtils.loadAssetBundle("absent");
+        AssetBundle internalBundle = AssetBundleUtils.internalBundle;
+        Application.platform = RuntimePlatform.LinuxPlayer;
+        try
+        {
+            AssetBundleUtils.internalBundle = (AssetBundle)typeof(AssetBundleUtils)
+                .GetMethod("initInternalBundle", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            Assert.Null(AssetBundleUtils.internalBundle);
+            Assert.NotNull(AssetBundleUtils.loadAsset<TextAsset>("logo"));
+        }
+        finally
+        {
+            AssetBundleUtils.internalBundle = internalBundle;
+            Application.platform = RuntimePlatform.Android;
+        }
 
         AssetBundleUtils.clearExternalBundles();
         Assert.Null(AssetBundleUtils.loadAsset<TextAsset>("logo"));

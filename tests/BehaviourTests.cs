@@ -88,4 +88,27 @@ public class BehaviourTests
         Assert.Equal(Thread.CurrentThread.ManagedThreadId, worker.threadOfAction);
         Assert.Throws<Exception>(() => worker.StartThread());
     }
+
+    private class Flood : ThreadedMonoBehavior
+    {
+        public const int COUNT = 500000;
+        public int run;
+        public override void ThreadFunction()
+        {
+            for (int i = 0; i < COUNT; i++) postToMainThread(() => run++);
+        }
+    }
+
+    [Fact]
+    public void actionsPostedWhileTheMainThreadRunsThemAreAllRun()
+    {
+        Scene.reset();
+        Flood flood = new GameObject().AddComponent<Flood>();
+        flood.StartThread();
+        // Les frames s'enchaînent sans pause, pendant que le thread poste
+        System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+        while (!flood.isDone && watch.ElapsedMilliseconds < 10000) Engine.Frame();
+        Engine.Frame();
+        Assert.Equal(Flood.COUNT, flood.run);
+    }
 }

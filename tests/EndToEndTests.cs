@@ -60,6 +60,31 @@ public class EndToEndTests
     }
 
     [Fact]
+    public void aClientWithoutProgressListenerLoadsTheScene()
+    {
+        Scene.reset();
+        StringWriter serverLog = new StringWriter();
+        GameServer server = new GameServer("demo", Scene.sample, serverLog);
+        server.Start();
+        try
+        {
+            new GameObject().AddComponent<Camera>().gameObject.AddComponent<ClientCameraVR>();
+            new GameObject().AddComponent<ZENNETOHeadsetManager>();
+            NetworkInterfaceClient client = new GameObject().AddComponent<NetworkInterfaceClient>();
+            client.IpServer = "127.0.0.1";
+            client.ZennetoReceiver = new ZENNETOReceiver(null);
+            client.StartConnection();
+            Scene.playUntil(() => serverLog.ToString().Contains("Réponse du client"));
+            Assert.Contains("Réponse du client : 3", serverLog.ToString());
+        }
+        finally
+        {
+            Engine.Reset();
+            server.Stop();
+        }
+    }
+
+    [Fact]
     public void aCutSceneIsReportedAsFailed()
     {
         Scene.reset();

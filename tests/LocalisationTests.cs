@@ -1,4 +1,10 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -53,6 +59,65 @@ public class LocalisationTests
         finally
         {
             server.Stop();
+        }
+    }
+
+    // The games API answering each request with the status and body given for the end of its path.
+    private static HttpListener api(Dictionary<string, KeyValuePair<int, string>> answers)
+    {
+        HttpListener http = new HttpListener();
+        http.Prefixes.Add("http://127.0.0.1:" + (GameServer.HTTP_PORT + 2) + "/");
+        http.Start();
+        new Thread(() =>
+        {
+            try
+            {
+                while (true)
+                {
+                    HttpListenerContext context = http.GetContext();
+                    KeyValuePair<int, string> answer = answers[context.Request.Url.AbsolutePath.Split('/').Last()];
+                    context.Response.StatusCode = answer.Key;
+                    byte[] body = Encoding.UTF8.GetBytes(answer.Value);
+                    context.Response.OutputStream.Write(body, 0, body.Length);
+                    context.Response.Close();
+                }
+            }
+            catch (HttpListenerException)
+            {
+            }
+            catch (ObjectDisposedException)
+            {
+            }
+        }) { IsBackground = true }.Start();
+        return http;
+    }
+
+    [Fact]
+    public void aFailedRequestIsReportedAndItsLanguagesAreAskedForAgain()
+    {
+        Scene.reset();
+        File.Delete(Localisation.PATH_LOCALISATIONS_VERSIONS);
+        Localisation.URL = "http://127.0.0.1:" + (GameServer.HTTP_PORT + 2) + "/api/games/";
+        Dictionary<string, KeyValuePair<int, string>> answers = new Dictionary<string, KeyValuePair<int, string>>();
+        answers["version"] = new KeyValuePair<int, string>(200, "{\"versions\":{\"de\":{\"version\":1}}}");
+        answers["localisations"] = new KeyValuePair<int, string>(500, "\"Erreur interne\"");
+        HttpListener http = api(answers);
+        try
+        {
+            // Le téléchargement échoue : finish est appelé mais les versions ne sont pas gardées
+            call(finish => Localisation.updateLocalisations("jeu", finish));
+            Assert.False(File.Exists(Localisation.PATH_LOCALISATIONS_VERSIONS));
+
+            // La demande de version échoue : l'erreur est notée, rien d'autre n'est fait
+            answers["version"] = answers["localisations"];
+            bool finished = false;
+            Localisation.updateLocalisations("jeu", () => finished = true);
+            Scene.playUntil(() => Resources.FindObjectsOfTypeAll<ConnectionTask>().Length == 0);
+            Assert.False(finished);
+        }
+        finally
+        {
+            http.Close();
         }
     }
 

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -51,10 +52,18 @@ public class NetworkTests
             {
                 lock (detected) detected.Add(ip);
             });
+            int openFiles = Directory.GetFiles("/proc/self/fd").Length;
+            int mostOpenFiles = openFiles;
             discovery.Start();
-            Scene.playUntil(() => { lock (requests) return requests.Count >= 3; });
+            Scene.playUntil(() =>
+            {
+                mostOpenFiles = System.Math.Max(mostOpenFiles, Directory.GetFiles("/proc/self/fd").Length);
+                lock (requests) return requests.Count >= 30;
+            });
             discovery.Stop();
 
+            // Chaque envoi ferme sa socket
+            Assert.InRange(mostOpenFiles, 0, openFiles + 3);
             Assert.Equal(new[] { "127.0.0.1" }, detected);
             Assert.Equal("CLE", requests[0]);
             Assert.Equal("CLE,127.0.0.1", requests[2]);

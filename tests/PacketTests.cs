@@ -67,10 +67,13 @@ public class PacketTests
         Assert.Equal(UpdateObject.GAMEOBJECT, lost.ObjectModifications[0].TypeUpdate);
         Assert.Empty(lost.Orders);
 
-        ZENNETOPacket merged = packet(4, textMesh(8, "a")).more(packet(5, textMesh(8, "b"), position));
+        ZENNETOPacket first = packet(4, textMesh(8, "a"));
+        ZENNETOPacket merged = first.more(packet(5, textMesh(8, "b"), position));
         Assert.Equal(4, merged.Number);
         Assert.Equal(2, merged.ObjectModifications.Count);
         Assert.Equal("b", ByteUtils.byteToString(merged.ObjectModifications[0].getUpdateParameters()[0].Payload));
+        Assert.Single(first.ObjectModifications);
+        Assert.Equal("a", ByteUtils.byteToString(first.ObjectModifications[0].getUpdateParameters()[0].Payload));
     }
 
     [Fact]

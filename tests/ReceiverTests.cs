@@ -41,6 +41,7 @@ public class ReceiverTests
         ParamsUpdater.updateMaterial(ByteUtils.boolean(true), 3, UpdateParam.MATERIAL_BOOLEAN_ATTR, 2);
         ParamsUpdater.updateMaterial(ByteUtils.vector2(new Vector2(2, 3)), 3, UpdateParam.MATERIAL_TEXTURE_SCALE, 1);
         ParamsUpdater.updateLight(ByteUtils.color(Color.red), 5, UpdateParam.LIGHT_COLOR);
+        ParamsUpdater.updateLight(ByteUtils.floatNumber((float)LightShadows.Soft), 5, UpdateParam.LIGHT_TYPE_SHADOW);
         ParamsUpdater.updateTextMesh(ByteUtils.encodeString("Salut"), 6, UpdateParam.TM_TEXT);
         ParamsUpdater.updateTextMesh(ByteUtils.floatNumber(8), 6, UpdateParam.TM_TABSIZE);
         ParamsUpdater.updateUIText(ByteUtils.floatNumber(1.5f), 7, UpdateParam.UITEXT_LINESPACING);
@@ -59,6 +60,8 @@ public class ReceiverTests
         Assert.True(material.IsKeywordEnabled("_EMISSION"));
         Assert.Equal(new Vector2(2, 3), material.GetTextureScale("_MainTex"));
         Assert.Equal(Color.red, light.color);
+        Assert.Equal(LightShadows.Soft, light.shadows);
+        Assert.Equal(10, light.range);
         Assert.Equal("Salut", textMesh.text);
         Assert.Equal(8, textMesh.tabSize);
         Assert.Equal(1.5f, text.lineSpacing);
@@ -109,6 +112,15 @@ public class ReceiverTests
         Assert.Equal(ParticleSystemNoiseQuality.High, particleSystem.noise.quality);
         Assert.Same(material, renderer.sharedMaterials[0]);
         Assert.Equal("Default", renderer.sortingLayerName);
+
+        // Une forme sur un SkinnedMeshRenderer reçoit son mesh sur ce renderer
+        Mesh mesh = ReceiverUtils.meshes[6] = new Mesh();
+        particleSystem.shape.skinnedMeshRenderer = new GameObject().AddComponent<SkinnedMeshRenderer>();
+        byte[] shape = ParticleDescription.encode(true, (int)ParticleSystemShapeType.SkinnedMeshRenderer, 0, false, 0f, 6,
+            new Vector3(), new Vector3(), new Vector3(1, 1, 1), false, 0f, 0f, 0f);
+        index = 0;
+        ParticulSystemReceiverUtils.receiveShape(shape, ref index, particleSystem.shape);
+        Assert.Same(mesh, particleSystem.shape.skinnedMeshRenderer.sharedMesh);
 
         index = 0;
         Assert.Throws<System.IndexOutOfRangeException>(() => ParticulSystemReceiverUtils.decodeGradient(ByteUtils.encode(0, 1000), ref index));

@@ -56,6 +56,32 @@ public class UtilsTests
         Assert.Null(StreamUtils.receiveBytes(stream));
     }
 
+    // A stream that hands over one byte a read, as a network stream may.
+    private class OneByteAtATime : MemoryStream
+    {
+        public OneByteAtATime(byte[] bytes) : base(bytes) { }
+        public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 1));
+    }
+
+    [Fact]
+    public void streamUtilsWaitsForEveryByteAndRefusesACutStream()
+    {
+        MemoryStream sent = new MemoryStream();
+        StreamUtils.sendInt(sent, 0x01020304);
+        StreamUtils.sendLong(sent, 1L << 40);
+        sent.WriteByte(9);
+        StreamUtils.sendInt(sent, 10);
+        sent.Write(new byte[4], 0, 4);
+        OneByteAtATime stream = new OneByteAtATime(sent.ToArray());
+
+        Assert.Equal(0x01020304, StreamUtils.receiveInt(stream));
+        Assert.Equal(1L << 40, StreamUtils.receiveLong(stream));
+        Assert.Equal(9, StreamUtils.receiveByte(stream));
+        // 10 octets annoncés, 4 reçus avant la fin du flux
+        Assert.Null(StreamUtils.receiveBytes(stream));
+        Assert.Throws<EndOfStreamException>(() => StreamUtils.receiveByte(stream));
+    }
+
     [Theory]
     [InlineData(CompressionUtils.Algorithm.GZIP)]
     [InlineData(CompressionUtils.Algorithm.DEFLATE)]
@@ -78,6 +104,19 @@ public class UtilsTests
         byte[] encrypted = CryptoUtils.encryptAES(clear);
         Assert.NotEqual(encrypted, CryptoUtils.encryptAES(clear));
         Assert.Equal(clear, CryptoUtils.decryptAES(encrypted));
+
+        // Le mot de passe donné sert aux deux sens, et lui seul
+        byte[] withPassword = CryptoUtils.encryptAES(clear, "autre mot de passe");
+        Assert.Equal(clear, CryptoUtils.decryptAES(withPassword, "autre mot de passe"));
+        byte[] withDefault = null;
+        try
+        {
+            withDefault = CryptoUtils.decryptAES(withPassword);
+        }
+        catch (System.Security.Cryptography.CryptographicException)
+        {
+        }
+        Assert.NotEqual(clear, withDefault);
     }
 
     [Fact]
