@@ -149,6 +149,10 @@ public class GameServer
             {
                 answerClient(stream, packets);
             }
+            catch (EndOfStreamException)
+            {
+                // The client has closed its connection.
+            }
             finally
             {
                 connected = false;
