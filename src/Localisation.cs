@@ -3,9 +3,9 @@
  * file kept under the app's persistent data folder, and keeps those files in step with the game
  * server. updateLocalisations asks the server for each language's version, compares the answer
  * with the versions.json saved last time, downloads only newer or unknown languages, then, once
- * they are downloaded, saves the server's list. setLocale must run before t can find the current language's file, because
- * filePath stays null until then. exportLocalisationTemplateFile goes the other way, sending every
- * scene text to the server as a key with an empty value.
+ * they are downloaded, saves the server's list. setLocale must run before t can find the current
+ * language's file, because filePath stays null until then. exportLocalisationTemplateFile goes the
+ * other way, sending every scene text to the server as a key with an empty value.
  */
 using SimpleJSON;
 using System.Collections.Generic;
