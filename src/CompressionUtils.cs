@@ -34,7 +34,7 @@ public class CompressionUtils
         if (algoInFirstBit)
         {
             List<byte> newArray = new List<byte>(compressed);
-            newArray.Insert(0, (byte)(int)typeCompression);
+            newArray.Insert(0, (byte)typeCompression);
 
             return newArray.ToArray();
         }
@@ -50,7 +50,7 @@ public class CompressionUtils
         byte typeCompressionByte = list[0];
         list.RemoveAt(0);
 
-        return Decompress((Algorithm)(int)typeCompressionByte,list.ToArray());
+        return Decompress((Algorithm)typeCompressionByte,list.ToArray());
     }
 
     public static byte[] Decompress(Algorithm typeCompression, byte[] array)

@@ -25,7 +25,7 @@ public class FPSCounter
             Debug.Log(Time.deltaTime);
             double elapsedTime = (System.DateTime.Now - updateTime).TotalSeconds;
             double fpsTimeElapsed = (System.DateTime.Now - fpsTime).TotalSeconds;
-            Debug.Log("Time elapsed = " + elapsedTime + "s, " + frameCount + "F FPS GRAPHIQUE = " + ((float)FRAME_TO_COUNT) / fpsTimeElapsed + " f/s");
+            Debug.Log("Time elapsed = " + elapsedTime + "s, " + frameCount + "F FPS GRAPHIQUE = " + FRAME_TO_COUNT / fpsTimeElapsed + " f/s");
             fpsTime = System.DateTime.Now;
         }
     }

@@ -249,40 +249,40 @@ namespace ZENNETO.Utils
         public static Quaternion byteToQuaternion(byte[] b, ref int index)
         {
             index += Conf.SIZE_QUATERNION;
-            return new Quaternion(BitConverter.ToSingle(b, index - (int)Conf.SIZE_QUATERNION),
-                BitConverter.ToSingle(b, index - (int)Conf.SIZE_QUATERNION + (int)Conf.SIZE_FLOAT),
-                BitConverter.ToSingle(b, index - (int)Conf.SIZE_QUATERNION + (int)Conf.SIZE_FLOAT * 2),
-                BitConverter.ToSingle(b, index - (int)Conf.SIZE_QUATERNION + (int)Conf.SIZE_FLOAT * 3));
+            return new Quaternion(BitConverter.ToSingle(b, index - Conf.SIZE_QUATERNION),
+                BitConverter.ToSingle(b, index - Conf.SIZE_QUATERNION + Conf.SIZE_FLOAT),
+                BitConverter.ToSingle(b, index - Conf.SIZE_QUATERNION + Conf.SIZE_FLOAT * 2),
+                BitConverter.ToSingle(b, index - Conf.SIZE_QUATERNION + Conf.SIZE_FLOAT * 3));
         }
 
         public static Vector4 byteToVector4(byte[] b, ref int index)
         {
             index += Conf.SIZE_QUATERNION;
-            return new Vector4(BitConverter.ToSingle(b, index - (int)Conf.SIZE_QUATERNION),
-                BitConverter.ToSingle(b, index - (int)Conf.SIZE_QUATERNION + (int)Conf.SIZE_FLOAT),
-                BitConverter.ToSingle(b, index - (int)Conf.SIZE_QUATERNION + (int)Conf.SIZE_FLOAT * 2),
-                BitConverter.ToSingle(b, index - (int)Conf.SIZE_QUATERNION + (int)Conf.SIZE_FLOAT * 3));
+            return new Vector4(BitConverter.ToSingle(b, index - Conf.SIZE_QUATERNION),
+                BitConverter.ToSingle(b, index - Conf.SIZE_QUATERNION + Conf.SIZE_FLOAT),
+                BitConverter.ToSingle(b, index - Conf.SIZE_QUATERNION + Conf.SIZE_FLOAT * 2),
+                BitConverter.ToSingle(b, index - Conf.SIZE_QUATERNION + Conf.SIZE_FLOAT * 3));
         }
 
         public static Vector3 byteToVector3(byte[] b, ref int index)
         {
-            index += (int)Conf.SIZE_VECTOR3;
-            return new Vector3(BitConverter.ToSingle(b, index - (int)Conf.SIZE_VECTOR3),
-                BitConverter.ToSingle(b, index - (int)Conf.SIZE_VECTOR3 + (int)Conf.SIZE_FLOAT),
-                BitConverter.ToSingle(b, index - (int)Conf.SIZE_VECTOR3 + (int)Conf.SIZE_FLOAT * 2));
+            index += Conf.SIZE_VECTOR3;
+            return new Vector3(BitConverter.ToSingle(b, index - Conf.SIZE_VECTOR3),
+                BitConverter.ToSingle(b, index - Conf.SIZE_VECTOR3 + Conf.SIZE_FLOAT),
+                BitConverter.ToSingle(b, index - Conf.SIZE_VECTOR3 + Conf.SIZE_FLOAT * 2));
         }
 
         public static Vector2 byteToVector2(byte[] b, ref int index)
         {
             index += Conf.SIZE_VECTOR2;
-            return new Vector2(BitConverter.ToSingle(b, index - (int)Conf.SIZE_VECTOR2),
-                BitConverter.ToSingle(b, index - (int)Conf.SIZE_VECTOR2 + (int)Conf.SIZE_FLOAT));
+            return new Vector2(BitConverter.ToSingle(b, index - Conf.SIZE_VECTOR2),
+                BitConverter.ToSingle(b, index - Conf.SIZE_VECTOR2 + Conf.SIZE_FLOAT));
         }
 
         public static int byteToInteger(byte[] b, ref int index)
         {
-            index += (int)Conf.SIZE_INT;
-            return BitConverter.ToInt32(b, index - (int)Conf.SIZE_INT);
+            index += Conf.SIZE_INT;
+            return BitConverter.ToInt32(b, index - Conf.SIZE_INT);
         }
 
         public static int byteToInteger(byte[] b)
@@ -292,32 +292,32 @@ namespace ZENNETO.Utils
 
         public static double byteToDouble(byte[] b, ref int index)
         {
-            index += (int)Conf.SIZE_DOUBLE;
-            return BitConverter.ToDouble(b, index - (int)Conf.SIZE_DOUBLE);
+            index += Conf.SIZE_DOUBLE;
+            return BitConverter.ToDouble(b, index - Conf.SIZE_DOUBLE);
         }
 
         public static float byteToFloat(byte[] b, ref int index)
         {
-            index += (int)Conf.SIZE_FLOAT;
-            return BitConverter.ToSingle(b, index - (int)Conf.SIZE_FLOAT);
+            index += Conf.SIZE_FLOAT;
+            return BitConverter.ToSingle(b, index - Conf.SIZE_FLOAT);
         }
 
         public static Int64 byteToLong(byte[] b, ref int index)
         {
-            index += (int)Conf.SIZE_LONG;
-            return BitConverter.ToInt64(b, index - (int)Conf.SIZE_LONG);
+            index += Conf.SIZE_LONG;
+            return BitConverter.ToInt64(b, index - Conf.SIZE_LONG);
         }
 
         public static bool byteToBoolean(byte[] b, ref int index)
         {
-            index += (int)Conf.SIZE_BOOLEAN;
-            return BitConverter.ToBoolean(b, index - (int)Conf.SIZE_BOOLEAN);
+            index += Conf.SIZE_BOOLEAN;
+            return BitConverter.ToBoolean(b, index - Conf.SIZE_BOOLEAN);
         }
 
         public static char byteToChar(byte[] b, ref int index)
         {
-            index += (int)Conf.SIZE_CHAR;
-            return BitConverter.ToChar(b, index - (int)Conf.SIZE_CHAR);
+            index += Conf.SIZE_CHAR;
+            return BitConverter.ToChar(b, index - Conf.SIZE_CHAR);
         }
 
         public static string byteToString(byte[] b)
@@ -337,8 +337,8 @@ namespace ZENNETO.Utils
 
         public static short byteToShort(byte[] b, ref int index)
         {
-            index += (int)Conf.SIZE_SHORT;
-            return BitConverter.ToInt16(b, index - (int)Conf.SIZE_SHORT);
+            index += Conf.SIZE_SHORT;
+            return BitConverter.ToInt16(b, index - Conf.SIZE_SHORT);
         }
 
         #endregion
@@ -369,7 +369,7 @@ namespace ZENNETO.Utils
 
         public static Vector4[] byteToVector4Array(byte[] b, ref int index)
         {
-            int size = readArrayCount(b, ref index, (int)Conf.SIZE_QUATERNION);
+            int size = readArrayCount(b, ref index, Conf.SIZE_QUATERNION);
             Vector4[] res = new Vector4[size];
             for (int i = 0; i < size; i++)
             {
@@ -381,7 +381,7 @@ namespace ZENNETO.Utils
 
         public static Vector3[] byteToVector3Array(byte[] b, ref int index)
         {
-            int size = readArrayCount(b, ref index, (int)Conf.SIZE_VECTOR3);
+            int size = readArrayCount(b, ref index, Conf.SIZE_VECTOR3);
             Vector3[] res = new Vector3[size];
             for (int i = 0; i < size; i++)
             {
@@ -393,7 +393,7 @@ namespace ZENNETO.Utils
 
         public static Vector2[] byteToVector2Array(byte[] b, ref int index)
         {
-            int size = readArrayCount(b, ref index, (int)Conf.SIZE_VECTOR2);
+            int size = readArrayCount(b, ref index, Conf.SIZE_VECTOR2);
             Vector2[] res = new Vector2[size];
             for (int i = 0; i < size; i++)
             {
@@ -405,7 +405,7 @@ namespace ZENNETO.Utils
 
         public static int[] byteToIntegerArray(byte[] b, ref int index)
         {
-            int size = readArrayCount(b, ref index, (int)Conf.SIZE_INT);
+            int size = readArrayCount(b, ref index, Conf.SIZE_INT);
             int[] res = new int[size];
             for (int i = 0; i < size; i++)
             {
@@ -416,7 +416,7 @@ namespace ZENNETO.Utils
 
         public static Color[] byteToColorArray(byte[] b, ref int index)
         {
-            int size = readArrayCount(b, ref index, (int)Conf.SIZE_FLOAT * 4);
+            int size = readArrayCount(b, ref index, Conf.SIZE_FLOAT * 4);
             Color[] res = new Color[size];
             for (int i = 0; i < size; i++)
             {
