@@ -110,13 +110,13 @@ public class DiscoveryServerProcess
                 if (udpClientResponse.Available > 0)
                 {
                     byte[] receiveBytes = udpClientResponse.Receive(ref RemoteIpEndPoint);
-                    if (receiveBytes != null && receiveBytes.Length >= 4)
+                    if (receiveBytes != null && receiveBytes.Length >= Conf.SIZE_INT)
                     {
                         string ipServerResponded = RemoteIpEndPoint.Address.ToString();
                         int messageSize = System.BitConverter.ToInt32(receiveBytes, 0);
-                        if (messageSize == this.messageToReceive.Length && messageSize <= receiveBytes.Length - 4)
+                        if (messageSize == this.messageToReceive.Length && messageSize <= receiveBytes.Length - Conf.SIZE_INT)
                         {
-                            string receivedMessage = System.Text.Encoding.UTF8.GetString(receiveBytes, 4, messageSize);
+                            string receivedMessage = System.Text.Encoding.UTF8.GetString(receiveBytes, Conf.SIZE_INT, messageSize);
                             Debug.Log("Message udp received = " + receivedMessage);
 
                             if (receivedMessage == this.messageToReceive)

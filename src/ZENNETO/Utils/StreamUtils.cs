@@ -64,7 +64,7 @@ namespace ZENNETO.Utils
 
         public static void sendBytes(Stream stream, byte[] bytes)
         {
-            stream.Write(BitConverter.GetBytes(bytes.Length), 0, 4);
+            stream.Write(BitConverter.GetBytes(bytes.Length), 0, Conf.SIZE_INT);
             stream.Write(bytes, 0, bytes.Length);
         }
 
@@ -72,14 +72,14 @@ namespace ZENNETO.Utils
         {
                 foreach (int val in vals)
                 {
-                    stream.Write(BitConverter.GetBytes(val), 0, 4);
+                    stream.Write(BitConverter.GetBytes(val), 0, Conf.SIZE_INT);
 
                 }
         }
 
         public static int receiveInt(Stream stream)
         {
-            byte[] bytes = readChunks(stream, 4, null);
+            byte[] bytes = readChunks(stream, Conf.SIZE_INT, null);
 
             return BitConverter.ToInt32(bytes, 0);
         }
@@ -87,13 +87,13 @@ namespace ZENNETO.Utils
         public static void sendLong(Stream stream, long val)
         {
             byte[] bytes = BitConverter.GetBytes(val);
-            stream.Write(bytes, 0, 8);
+            stream.Write(bytes, 0, Conf.SIZE_LONG);
         }
 
 
         public static long receiveLong(Stream stream)
         {
-            byte[] bytes = readChunks(stream, 8, null);
+            byte[] bytes = readChunks(stream, Conf.SIZE_LONG, null);
 
             return BitConverter.ToInt64(bytes, 0);
         }
