@@ -30,7 +30,6 @@ public static class AssetBundleUtils
 
     internal static T loadExternalAsset<T>(string nameAsset) where T : UnityEngine.Object
     {
-        T myloadedAsset = null;
         foreach (var pair in assetBundles)
         {
             Debug.Log("AssetBundle " + pair.Key + " ");
@@ -39,15 +38,13 @@ public static class AssetBundleUtils
             {
                 if (asset.name.Equals(nameAsset))
                 {
-                    myloadedAsset = asset;
-                    return myloadedAsset;
+                    return asset;
                 }
             }
 
             if (pair.Value.Contains(nameAsset) == true)
             {
-                myloadedAsset = loadAssetFromAssetBundleName<T>(pair.Key, nameAsset);
-                return myloadedAsset;
+                return loadAssetFromAssetBundleName<T>(pair.Key, nameAsset);
             }
 
             T bidon = pair.Value.LoadAsset<T>(nameAsset);

@@ -75,7 +75,6 @@ public class CryptoUtils
 
         string encodedString = System.Text.Encoding.UTF8.GetString(encoded);
 
-        string PASSWORDTEST = password;
         // The first 20 characters are the salt written by encryptAES; shorter input makes
         // Substring throw.
         byte[] salt = Convert.FromBase64String(encodedString.Substring(0, 20));
@@ -86,7 +85,7 @@ public class CryptoUtils
         using (Aes encryptor = Aes.Create())
         {
 
-            Rfc2898DeriveBytes pdb = new Rfc2898DeriveBytes(PASSWORDTEST, salt);
+            Rfc2898DeriveBytes pdb = new Rfc2898DeriveBytes(password, salt);
             encryptor.Key = pdb.GetBytes(32);//clé unique de chiffrement
             encryptor.IV = pdb.GetBytes(16);//pour ne pas avoir de chaines identique à la fin du chiffrement
             using (MemoryStream ms = new MemoryStream())

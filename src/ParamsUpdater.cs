@@ -66,28 +66,21 @@ public class ParamsUpdater {
         int pos = 0;
 
         if(type == ZENNETO.Params.UpdateParam.CAMERA_ENABLED) {
-            bool enabled = ByteUtils.byteToBoolean(bytes, ref pos);
-            ClientCameraVR.cameraZENNETO.enabled = enabled;
+            ClientCameraVR.cameraZENNETO.enabled = ByteUtils.byteToBoolean(bytes, ref pos);
         } else if(type == ZENNETO.Params.UpdateParam.FIELD_OF_VIEW) {
-            float fieldOfView = ByteUtils.byteToFloat(bytes, ref pos);
-            ClientCameraVR.cameraZENNETO.fieldOfView = fieldOfView;
+            ClientCameraVR.cameraZENNETO.fieldOfView = ByteUtils.byteToFloat(bytes, ref pos);
         } else if(type == ZENNETO.Params.UpdateParam.NEAR_CLIP_PANE) {
-            float n = ByteUtils.byteToFloat(bytes, ref pos);
-            ClientCameraVR.cameraZENNETO.nearClipPlane = n;
+            ClientCameraVR.cameraZENNETO.nearClipPlane = ByteUtils.byteToFloat(bytes, ref pos);
         } else if(type == ZENNETO.Params.UpdateParam.FAR_CLIP_PANE) {
-            float f = ByteUtils.byteToFloat(bytes, ref pos);
-            ClientCameraVR.cameraZENNETO.farClipPlane = f;
+            ClientCameraVR.cameraZENNETO.farClipPlane = ByteUtils.byteToFloat(bytes, ref pos);
         } else if(type == ZENNETO.Params.UpdateParam.CLEAR_FLAGS) {
-            int clearFlags = ByteUtils.byteToInteger(bytes, ref pos);
-            ClientCameraVR.cameraZENNETO.clearFlags = (CameraClearFlags)clearFlags;
+            ClientCameraVR.cameraZENNETO.clearFlags = (CameraClearFlags)ByteUtils.byteToInteger(bytes, ref pos);
         } else if(type == ZENNETO.Params.UpdateParam.CULLING_MASK) {
-            int cullingMask = ByteUtils.byteToInteger(bytes, ref pos);
-            ClientCameraVR.cameraZENNETO.cullingMask = cullingMask;
+            ClientCameraVR.cameraZENNETO.cullingMask = ByteUtils.byteToInteger(bytes, ref pos);
         } else if(type == ZENNETO.Params.UpdateParam.DISTANCE_EYE) {
             ClientCameraVR.distanceEye = ByteUtils.byteToFloat(bytes, ref pos);
         } else if(type == ZENNETO.Params.UpdateParam.CAMERA_BACKGROUND_COLOR) {
-            Color backgroundColor = ByteUtils.byteToColor(bytes, ref pos);
-            ClientCameraVR.cameraZENNETO.backgroundColor = backgroundColor;
+            ClientCameraVR.cameraZENNETO.backgroundColor = ByteUtils.byteToColor(bytes, ref pos);
         }
     }
 
