@@ -10,10 +10,10 @@ public static class AssetBundleUtils
 
 
     private static AssetBundle initInternalBundle() {
-        string olsJsonFolder = ClientUtils.getFolderNameById(ClientUtils.getIdByPlateform());
-        TextAsset myTextAsset = Resources.Load<TextAsset>(olsJsonFolder + "/zenneto_internal");
+        string platformFolder = ClientUtils.getFolderNameById(ClientUtils.getIdByPlateform());
+        TextAsset myTextAsset = Resources.Load<TextAsset>(platformFolder + "/zenneto_internal");
         if (null == myTextAsset) {
-            Debug.LogWarning("Assetbundle from resources " + olsJsonFolder + "/zenneto_internal" + " not found");
+            Debug.LogWarning("Assetbundle from resources " + platformFolder + "/zenneto_internal" + " not found");
             return null;
         }
         return AssetBundle.LoadFromMemory(myTextAsset.bytes);

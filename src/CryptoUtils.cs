@@ -80,7 +80,7 @@ public class CryptoUtils
         byte[] salt = Convert.FromBase64String(encodedString.Substring(0, 20));
         // Spaces are mapped back to '+' because '+' is a Base64 character that can arrive as a
         // space, and a space itself is not valid Base64.
-        byte[] data2 = Convert.FromBase64String(encodedString.Substring(20).Replace(" ", "+"));
+        byte[] encryptedBytes = Convert.FromBase64String(encodedString.Substring(20).Replace(" ", "+"));
 
         using (Aes encryptor = Aes.Create())
         {
@@ -92,7 +92,7 @@ public class CryptoUtils
             {
                 using (CryptoStream cs = new CryptoStream(ms, encryptor.CreateDecryptor(), CryptoStreamMode.Write))
                 {
-                    cs.Write(data2, 0, data2.Length);
+                    cs.Write(encryptedBytes, 0, encryptedBytes.Length);
                     cs.Close();
                 }
                 return ms.ToArray();

@@ -313,9 +313,9 @@ public static class Localisation
         foreach (KeyValuePair<string, JSONNode> kv in localisationVersions )
         {
             bool add = true;
-            foreach(KeyValuePair<string, JSONNode> kv2 in storedVersions)
+            foreach(KeyValuePair<string, JSONNode> storedVersion in storedVersions)
             {
-                if(kv.Key == kv2.Key && (int)kv.Value["version"] <= (int)kv2.Value["version"]){
+                if(kv.Key == storedVersion.Key && (int)kv.Value["version"] <= (int)storedVersion.Value["version"]){
                     add = false;
                 }
             }

@@ -214,15 +214,15 @@ public class NetworkInterfaceClient : ThreadedMonoBehavior
         {
             try
             {
-                Stopwatch startTime = new Stopwatch();
-                startTime.Start();
+                Stopwatch stopwatch = new Stopwatch();
+                stopwatch.Start();
                 byte[] datagram = udpClient.Receive(ref RemoteIpEndPoint);
-                startTime.Stop();
-                long stopTime = startTime.ElapsedMilliseconds;
-                pingSum += stopTime;
-                if(stopTime > maxPingReseau)
+                stopwatch.Stop();
+                long ping = stopwatch.ElapsedMilliseconds;
+                pingSum += ping;
+                if(ping > maxPingReseau)
                 {
-                    maxPingReseau = stopTime;
+                    maxPingReseau = ping;
                 }
                 ZENNETOPacket zennetoPacket = new ZENNETOPacket(datagram);
                         

@@ -68,8 +68,8 @@ public class ParticulSystemReceiverUtils
     {
         subEmitters.enabled = ByteUtils.byteToBoolean(b, ref currentindex);
         
-        int check = ByteUtils.byteToInteger(b, ref currentindex);
-        for(int i = 0; i < check; i++)
+        int count = ByteUtils.byteToInteger(b, ref currentindex);
+        for(int i = 0; i < count; i++)
         {
             ParticleSystemSubEmitterType ty = (ParticleSystemSubEmitterType)ByteUtils.byteToInteger(b, ref currentindex);
             int id = ByteUtils.byteToInteger(b, ref currentindex);
@@ -405,10 +405,10 @@ public class ParticulSystemReceiverUtils
         renderer.renderMode = (ParticleSystemRenderMode)ByteUtils.byteToInteger(b, ref currentindex);
         renderer.normalDirection = ByteUtils.byteToFloat(b,ref currentindex);
 
-        int check = readCount(b, ref currentindex);
+        int count = readCount(b, ref currentindex);
 
-        Material[] materials = new Material[check];
-        for (int i = 0; i < check; i++)
+        Material[] materials = new Material[count];
+        for (int i = 0; i < count; i++)
         {
             int id = ByteUtils.byteToInteger(b, ref currentindex);
             Debug.Log("idMaterial use for renderer = " + id);
@@ -511,9 +511,9 @@ public class ParticulSystemReceiverUtils
         emission.rateOverTimeMultiplier = ByteUtils.byteToFloat(b,ref currentindex);
         emission.rateOverDistance = decodeMinMaxCurve(b,ref currentindex);
         emission.rateOverDistanceMultiplier = ByteUtils.byteToFloat(b,ref currentindex);
-        int check = readCount(b,ref currentindex);
-        ParticleSystem.Burst[] bursts = new ParticleSystem.Burst[check];
-        for (int i = 0; i < check; i++)
+        int count = readCount(b,ref currentindex);
+        ParticleSystem.Burst[] bursts = new ParticleSystem.Burst[count];
+        for (int i = 0; i < count; i++)
         {
             bursts[i].minCount = ByteUtils.byteToShort(b,ref currentindex);
             bursts[i].maxCount = ByteUtils.byteToShort(b, ref currentindex);
@@ -609,8 +609,8 @@ public class ParticulSystemReceiverUtils
     public static AnimationCurve decodeCurve(byte[] b, ref int currentIndex)
     {
         AnimationCurve curve = new AnimationCurve();
-        int checkIndex = ByteUtils.byteToInteger(b, ref currentIndex);
-        for (int i = 0; i < checkIndex; i++)
+        int keyCount = ByteUtils.byteToInteger(b, ref currentIndex);
+        for (int i = 0; i < keyCount; i++)
         {
             float time = ByteUtils.byteToFloat(b, ref currentIndex);
             float value = ByteUtils.byteToFloat(b, ref currentIndex);
