@@ -1,5 +1,5 @@
 public interface ProgressListener
 {
     void onProgressUpdate(long currentProgress, long maxProgress);
-    void onMessageUpdate(string onMessageUpdate, bool isError = false);
+    void onMessageUpdate(string message, bool isError = false);
 }
