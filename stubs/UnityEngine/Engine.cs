@@ -181,11 +181,12 @@ namespace UnityEngine
             processDestroys();
         }
 
-        /// <summary>Destroys every object of the scene, as when a scene is closed.</summary>
+        /// <summary>Destroys every object of the scene, as when a scene is closed, and starts the clock again.</summary>
         public static void Reset()
         {
             toDestroy.AddRange(gameObjects);
             processDestroys();
+            Time.time = 0;
         }
 
         internal static T[] findAll<T>()
